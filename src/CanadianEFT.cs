@@ -177,7 +177,6 @@ namespace Sage.Business.CRE.ElectronicFundsTransfer
                 return false;
            
             bool fileCreated = false;
-            _eftFileState = EFTFileState.NoFile;
 
             // With closeFile set, this is only a test. A probe file is created and then deleted,
             // and the instance's own file and state stay unused. Any exception counts as an
@@ -200,6 +199,7 @@ namespace Sage.Business.CRE.ElectronicFundsTransfer
             }
             else
             {
+                _eftFileState = EFTFileState.NoFile;
                 fileCreated = _CreateEFTFile(fileName);
                 if (fileCreated)
                 {

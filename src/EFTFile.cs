@@ -17,11 +17,12 @@ namespace Sage.Business.CRE.ElectronicFundsTransfer
         }
 
         /// <summary>
-        /// Creates the file, or empties one that exists, and opens it for writing.
+        /// Creates the file, or empties one that exists, and opens it for writing. While it is
+        /// open, no other stream can open it.
         /// </summary>
         public bool CreateFile()
         {
-            _stream = new FileStream(_fileName, FileMode.Create, FileAccess.Write);
+            _stream = new FileStream(_fileName, FileMode.Create, FileAccess.Write, FileShare.None);
             return _stream.CanWrite;
         }
 

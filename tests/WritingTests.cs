@@ -54,6 +54,9 @@ namespace EFTTests
             Assert.Equal("Missing bank account number", eft.GetShortErrorMessage());
             Assert.True(eft.WriteDetailRecord("R2", "Payee", 5, 3, 10042, "77", 0));
             eft.WriteFooter();
+            // A path check while the file is open leaves it, and the instance's hold on it, alone.
+            Assert.False(eft.ValidatePath("EFT.txt", out _));
+            Assert.True(eft.ValidatePath("Other.txt", out _));
             eft.CloseEFTFile();
 
             var file = File.ReadAllText(Path.Combine(Folder, "EFT.txt"));
