@@ -266,13 +266,13 @@ namespace Sage.Business.CRE.ElectronicFundsTransfer
             }
 
                 // Construct File Footer
-                var filterOut = CreateFileFooter();
+                var footer = CreateFileFooter();
 
                 // Manufacture
-                var lineFooter = _assembler.GenerateRecordFile(Assembler.eRecordType.FileFooter, filterOut);
+                var lineFooter = _assembler.GenerateRecordFile(Assembler.eRecordType.FileFooter, footer);
 
                 _eftFile.WriteEFTRecord(lineFooter, _HardReturn);
-                filterOut = null;
+                footer = null;
                 return true;
         }
 
@@ -632,7 +632,7 @@ namespace Sage.Business.CRE.ElectronicFundsTransfer
         {
             decimal depositAmount = _depositAmount;
             string recipientID = _recipientID;
-            string countryName = _recipientName;
+            string recipientName = _recipientName;
             string institutionID = _institutionID.ToString("00#");
             string branchRoutingNumber = _branchRoutingNumber.ToString("0000#");
             string accountNumber = _bankAccountNumber;
@@ -691,7 +691,7 @@ namespace Sage.Business.CRE.ElectronicFundsTransfer
                 }
                 dds.StoredTransactionType = new string('0', 3);
                 dds.OriginatorShortName = EFTString.Str_Pad_Wrd(_CompanyName.Substring(0, System.Math.Min(_CompanyName.Length, 15)), 15, true);
-                dds.PayeeName = EFTString.Str_Pad_Wrd(countryName.Substring(0, System.Math.Min(countryName.Length, 30)), 30, true);
+                dds.PayeeName = EFTString.Str_Pad_Wrd(recipientName.Substring(0, System.Math.Min(recipientName.Length, 30)), 30, true);
                 dds.OriginatorLongName = EFTString.Str_Pad_Wrd(_CompanyName.Substring(0, System.Math.Min(_CompanyName.Length, 30)), 30, true);
                 dds.OriginatorDirectClearerUserID = _OriginatorsID;
                 dds.OriginatorCrossReferenceNumber = EFTString.Str_Pad_Wrd(recipientID.Substring(0, System.Math.Min(recipientID.Length, 19)), 19, true);
@@ -796,25 +796,25 @@ namespace Sage.Business.CRE.ElectronicFundsTransfer
 
         private FileFooterMap CreateFileFooter()
         {
-            var filter = new FileFooterMap();
-            filter.SetData(eFileFooter.LogicalRecordTypeID, "Z");
-            filter.SetData(eFileFooter.LogicalRecordCount, _logicalRecordCount.ToString("000000000"));
-            filter.SetData(eFileFooter.OriginatorsControlData, _OriginatorsID + _FileCreationNumber.ToString("000#"));
-            filter.SetData(eFileFooter.TotalValueOfDebitTransactions, new string('0', 14));
-            filter.SetData(eFileFooter.TotalNumberOfDebitTransactions, new string('0', 8));
+            var footer = new FileFooterMap();
+            footer.SetData(eFileFooter.LogicalRecordTypeID, "Z");
+            footer.SetData(eFileFooter.LogicalRecordCount, _logicalRecordCount.ToString("000000000"));
+            footer.SetData(eFileFooter.OriginatorsControlData, _OriginatorsID + _FileCreationNumber.ToString("000#"));
+            footer.SetData(eFileFooter.TotalValueOfDebitTransactions, new string('0', 14));
+            footer.SetData(eFileFooter.TotalNumberOfDebitTransactions, new string('0', 8));
             string totalValueCredit = _totalValueofCreditTransactions.ToString("000000000000.00");
             // The footer total is cut the same way, to 12 whole digits and 2 cents with no point.
             // For example, 1500.25 gives "00000000150025", which fills the 14-character credit
             // total.
             totalValueCredit = totalValueCredit.Substring(0, System.Math.Min(totalValueCredit.Length, 12)) + totalValueCredit.Substring(totalValueCredit.Length - System.Math.Min(totalValueCredit.Length, 2));
-            filter.SetData(eFileFooter.TotalValueOfCreditTransactions, totalValueCredit);
-            filter.SetData(eFileFooter.TotalNumberOfCreditTransactions, _totalNumberCreditTransactions.ToString("0000000#"));
-            filter.SetData(eFileFooter.TotalValueOfErrorCorrectionsTypeE, new string('0', 14));
-            filter.SetData(eFileFooter.TotalNumberOfErrorCorrectionsTypeE, new string('0', 8));
-            filter.SetData(eFileFooter.TotalValueOfErrorCorrectionsTypeF, new string('0', 14));
-            filter.SetData(eFileFooter.TotalNumberOfErrorCorrectionsTypeF, new string('0', 8));
-            filter.SetData(eFileFooter.Filler, new string(' ', 1352));
-            return filter;
+            footer.SetData(eFileFooter.TotalValueOfCreditTransactions, totalValueCredit);
+            footer.SetData(eFileFooter.TotalNumberOfCreditTransactions, _totalNumberCreditTransactions.ToString("0000000#"));
+            footer.SetData(eFileFooter.TotalValueOfErrorCorrectionsTypeE, new string('0', 14));
+            footer.SetData(eFileFooter.TotalNumberOfErrorCorrectionsTypeE, new string('0', 8));
+            footer.SetData(eFileFooter.TotalValueOfErrorCorrectionsTypeF, new string('0', 14));
+            footer.SetData(eFileFooter.TotalNumberOfErrorCorrectionsTypeF, new string('0', 8));
+            footer.SetData(eFileFooter.Filler, new string(' ', 1352));
+            return footer;
         }
 
         public void Dispose()
