@@ -224,7 +224,6 @@ namespace Sage.Business.CRE.ElectronicFundsTransfer
             var lineHeader = _assembler.GenerateRecordFile(Assembler.eRecordType.FileHeader, header);
             // Write to the file
             _eftFile.WriteEFTRecord(lineHeader, _HardReturn);
-            header = null;       
             _logicalRecordCount++;
             return true;
         }
@@ -272,7 +271,6 @@ namespace Sage.Business.CRE.ElectronicFundsTransfer
                 var lineFooter = _assembler.GenerateRecordFile(Assembler.eRecordType.FileFooter, footer);
 
                 _eftFile.WriteEFTRecord(lineFooter, _HardReturn);
-                footer = null;
                 return true;
         }
 
@@ -667,7 +665,7 @@ namespace Sage.Business.CRE.ElectronicFundsTransfer
                 // gives "00001234.50" and then "0000123450", ten digits in cents. Amounts of
                 // 100,000,000 or more have more than eight whole digits, and the leading slice
                 // then keeps the wrong digits.
-                amount = amount.Substring(0, System.Math.Min(amount.Length, 8)) + amount.Substring(amount.Length - System.Math.Min(amount.Length, 2));
+                amount = amount.Substring(0, Math.Min(amount.Length, 8)) + amount.Substring(amount.Length - Math.Min(amount.Length, 2));
                 dds.Amount = amount;
                 dds.DateFundsAvailable = _DateFundsAvailable;
                 dds.InstitutionalID = "0" + institutionID + branchRoutingNumber;
@@ -690,11 +688,11 @@ namespace Sage.Business.CRE.ElectronicFundsTransfer
                     dds.ItemTraceNumber = new string('0', 22);
                 }
                 dds.StoredTransactionType = new string('0', 3);
-                dds.OriginatorShortName = EFTString.Str_Pad_Wrd(_CompanyName.Substring(0, System.Math.Min(_CompanyName.Length, 15)), 15, true);
-                dds.PayeeName = EFTString.Str_Pad_Wrd(recipientName.Substring(0, System.Math.Min(recipientName.Length, 30)), 30, true);
-                dds.OriginatorLongName = EFTString.Str_Pad_Wrd(_CompanyName.Substring(0, System.Math.Min(_CompanyName.Length, 30)), 30, true);
+                dds.OriginatorShortName = EFTString.Str_Pad_Wrd(_CompanyName.Substring(0, Math.Min(_CompanyName.Length, 15)), 15, true);
+                dds.PayeeName = EFTString.Str_Pad_Wrd(recipientName.Substring(0, Math.Min(recipientName.Length, 30)), 30, true);
+                dds.OriginatorLongName = EFTString.Str_Pad_Wrd(_CompanyName.Substring(0, Math.Min(_CompanyName.Length, 30)), 30, true);
                 dds.OriginatorDirectClearerUserID = _OriginatorsID;
-                dds.OriginatorCrossReferenceNumber = EFTString.Str_Pad_Wrd(recipientID.Substring(0, System.Math.Min(recipientID.Length, 19)), 19, true);
+                dds.OriginatorCrossReferenceNumber = EFTString.Str_Pad_Wrd(recipientID.Substring(0, Math.Min(recipientID.Length, 19)), 19, true);
                 // Empty return fields are replaced with zeros or blanks in the settings fields
                 // themselves, not only in this segment. After the first detail, the return fields
                 // are no longer empty. LoadEFTSettings restores them the next time the settings
@@ -806,7 +804,7 @@ namespace Sage.Business.CRE.ElectronicFundsTransfer
             // The footer total is cut the same way, to 12 whole digits and 2 cents with no point.
             // For example, 1500.25 gives "00000000150025", which fills the 14-character credit
             // total.
-            totalValueCredit = totalValueCredit.Substring(0, System.Math.Min(totalValueCredit.Length, 12)) + totalValueCredit.Substring(totalValueCredit.Length - System.Math.Min(totalValueCredit.Length, 2));
+            totalValueCredit = totalValueCredit.Substring(0, Math.Min(totalValueCredit.Length, 12)) + totalValueCredit.Substring(totalValueCredit.Length - Math.Min(totalValueCredit.Length, 2));
             footer.SetData(eFileFooter.TotalValueOfCreditTransactions, totalValueCredit);
             footer.SetData(eFileFooter.TotalNumberOfCreditTransactions, _totalNumberCreditTransactions.ToString("0000000#"));
             footer.SetData(eFileFooter.TotalValueOfErrorCorrectionsTypeE, new string('0', 14));
